@@ -411,7 +411,7 @@ namespace UnityEngine
         public TextAnchor anchor;
         public int fontSize;
         public Color color;
-        internal override string Draw() => $"text \"{text}\" size {fontSize} colour {color}";
+        internal override string Draw() => $"mesh text \"{text}\" size {fontSize} colour {color}";
     }
 }
 
