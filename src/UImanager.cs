@@ -131,6 +131,7 @@ public class UImanager : MonoBehaviour
         MissionValueHolder.instance.Collided_Missile_Count_In_A_Game = GameManager.instance.collided_missile_count_in_game;
 
         SkyManager.instance.checkIfMissionsAreCompleted();
+        RateUs.instance.GameOver();
     }
 
     //BUTTON ACTIONS
