@@ -57,22 +57,31 @@ public static class Program
             case "press": Input.Press(numbers[0], numbers[1]); break;
             case "move": Input.Move(numbers[0], numbers[1]); break;
             case "release": Input.Release(); break;
-            case "start": scene.ui.startButtonClicked(); break;
-            case "home": scene.ui.leaderboardButtonClicked(); break;
-            case "skins": scene.OpenSkins(); break;
+            case "start": Tap(scene.ui.startGameButton.gameObject, scene.ui.startButtonClicked); break;
+            case "home": Tap(scene.ui.leaderboardButton.gameObject, scene.ui.leaderboardButtonClicked); break;
+            case "skins": Tap(scene.ui.skinsButton.gameObject, scene.OpenSkins); break;
             case "skin":
                 if (numbers[0] < 0 || numbers[0] >= scene.skins.Count)
                     return false;
-                scene.skins[(int)numbers[0]].Clicked();
+                Tap(scene.skinsPanel, scene.skins[(int)numbers[0]].Clicked);
                 break;
-            case "continue": scene.ui.secondChance(); break;
-            case "decline": scene.ui.CancelSecondChance(true); break;
-            case "rate": scene.rateUs.OnRatePopUpClose((int)numbers[0]); break;
+            case "continue": Tap(scene.ui.secondChancePanel, scene.ui.secondChance); break;
+            case "decline": Tap(scene.ui.secondChancePanel, () => scene.ui.CancelSecondChance(true)); break;
+            case "rate": Tap(scene.rateUs.RateUsPanel, () => scene.rateUs.OnRatePopUpClose((int)numbers[0])); break;
             case "close": scene.Close(); break;
             case "screen": Console.Write(Engine.Screen()); break;
             default: return false;
         }
         return true;
+    }
+
+    /// <summary>A tap on a button acts only while the button, or the panel that holds it, is on screen.</summary>
+    static void Tap(GameObject shown, Action press)
+    {
+        if (shown.activeInHierarchy)
+            press();
+        else
+            Console.WriteLine(shown.name + " is not on screen");
     }
 
     /// <summary>A scene with the TextMesh Pro example Benchmark03, and a Font when SpawnType is not 0.</summary>
