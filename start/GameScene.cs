@@ -108,18 +108,8 @@ public class GameScene
         ui.unlem = Label("Unlem", "!", null, false).gameObject;
 
         rateUs.RateUsPanel = Make<Image>("RateUsPanel", null, false).gameObject;
-        rateUs.androidPopUp = Make<Image>("AndroidPopUp", rateUs.RateUsPanel, false).gameObject;
-        rateUs.androidTitle = Label("AndroidTitle", "", rateUs.androidPopUp);
-        rateUs.androidBody = Label("AndroidBody", "", rateUs.androidPopUp);
-        rateUs.androidYes = Label("AndroidYes", "", rateUs.androidPopUp);
-        rateUs.androidNo = Label("AndroidNo", "", rateUs.androidPopUp);
-        rateUs.androidLater = Label("AndroidLater", "", rateUs.androidPopUp);
-        rateUs.iosPopUp = Make<Image>("IosPopUp", rateUs.RateUsPanel, false).gameObject;
-        rateUs.iosTitle = Label("IosTitle", "", rateUs.iosPopUp);
-        rateUs.iosBody = Label("IosBody", "", rateUs.iosPopUp);
-        rateUs.iosYes = Label("IosYes", "", rateUs.iosPopUp);
-        rateUs.iosNo = Label("IosNo", "", rateUs.iosPopUp);
-        rateUs.iosLater = Label("IosLater", "", rateUs.iosPopUp);
+        rateUs.androidPopUp = RatePopUp("Android", rateUs.RateUsPanel, out rateUs.androidTitle, out rateUs.androidBody, out rateUs.androidYes, out rateUs.androidNo, out rateUs.androidLater);
+        rateUs.iosPopUp = RatePopUp("Ios", rateUs.RateUsPanel, out rateUs.iosTitle, out rateUs.iosBody, out rateUs.iosYes, out rateUs.iosNo, out rateUs.iosLater);
 
         // Skin 0 is free; each other cell has a mission that a round can reach.
         skinsPanel = Make<Image>("SkinsPanel", null, false).gameObject;
@@ -178,6 +168,17 @@ public class GameScene
         Text label = Make<Text>(name, parent, active);
         label.text = text;
         return label;
+    }
+
+    static GameObject RatePopUp(string platform, GameObject panel, out Text title, out Text body, out Text yes, out Text no, out Text later)
+    {
+        GameObject popUp = Make<Image>(platform + "PopUp", panel, false).gameObject;
+        title = Label(platform + "Title", "", popUp);
+        body = Label(platform + "Body", "", popUp);
+        yes = Label(platform + "Yes", "", popUp);
+        no = Label(platform + "No", "", popUp);
+        later = Label(platform + "Later", "", popUp);
+        return popUp;
     }
 
     static Material Layer(string name)
