@@ -70,11 +70,6 @@ namespace UnityEngine
                 destroys.Remove(due);
                 if (due.obj is GameObject go)
                     Remove(go);
-                else if (due.obj is Component c)
-                {
-                    c.gameObject.components.Remove(c);
-                    behaviours.Remove(c as MonoBehaviour);
-                }
             }
             Input.EndFrame();
         }

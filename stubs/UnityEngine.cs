@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         public string name;
 
-        /// <summary>Destroys obj at the end of the frame, or at the end of the frame t seconds later.</summary>
+        /// <summary>Destroys a GameObject at the end of the frame, or at the end of the frame t seconds later.</summary>
         public static void Destroy(Object obj, float t = 0f)
         {
             Engine.destroys.Add((obj, Engine.time + t));
@@ -300,12 +300,12 @@ namespace UnityEngine
     /// <summary>Kept in a plain text file in the working directory, one key and value a line, so that values survive a restart.</summary>
     public static class PlayerPrefs
     {
-        const string File = "playerprefs.txt";
+        const string FileName = "playerprefs.txt";
 
         static Dictionary<string, string> Load()
         {
-            return System.IO.File.Exists(File)
-                ? System.IO.File.ReadAllLines(File).Select(l => l.Split('\t', 2)).ToDictionary(p => p[0], p => p[1])
+            return File.Exists(FileName)
+                ? File.ReadAllLines(FileName).Select(l => l.Split('\t', 2)).ToDictionary(p => p[0], p => p[1])
                 : new Dictionary<string, string>();
         }
 
@@ -313,7 +313,7 @@ namespace UnityEngine
         {
             var values = Load();
             values[key] = value;
-            System.IO.File.WriteAllLines(File, values.Select(p => p.Key + "\t" + p.Value));
+            File.WriteAllLines(FileName, values.Select(p => p.Key + "\t" + p.Value));
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Load().TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
