@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 
 public class MissionValueHolder : MonoBehaviour {
@@ -21,9 +22,9 @@ public class MissionValueHolder : MonoBehaviour {
         // "-1" is the stored default that marks a first launch.
         if (LastEnteredDay != null && LastEnteredDay!="-1")
         {
-            // Parses the value written by now.ToString() below, which relies on the same culture
-            // format being used for writing and reading.
-            DateTime lastDate = DateTime.Parse(LastEnteredDay);
+            // Parses the value written below in the invariant culture, so a change of the device's
+            // language or region between launches reads the same date.
+            DateTime lastDate = DateTime.Parse(LastEnteredDay, CultureInfo.InvariantCulture);
             DateTime maxDay = lastDate.AddDays(1);
 
 
@@ -47,7 +48,7 @@ public class MissionValueHolder : MonoBehaviour {
 
         // The timestamp is rewritten on every launch, so several launches on one day are compared
         // against that same day.
-        LastEnteredDay = now.ToString();
+        LastEnteredDay = now.ToString(CultureInfo.InvariantCulture);
         Debug.Log(" $$$ Played_Consecutive_Day : " + Played_Consecutive_Day);
         Debug.Log(" $$$ After LastEnteredDay : " + LastEnteredDay);
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -257,11 +258,26 @@ public class JobTests : SceneTest
     [Fact]
     public void ALaunchTheDayAfterTheLast_AddsADayToTheStreak_AndUnlocksItsSkin()
     {
-        PlayerPrefs.SetString("LastEnteredDay", System.DateTime.Now.AddDays(-1).ToString());
+        PlayerPrefs.SetString("LastEnteredDay", System.DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
         Launch();
         Assert.Equal(2, MissionValueHolder.instance.Played_Consecutive_Day);
         Assert.False(scene.skins[5].lockSprite.activeSelf);
         Assert.Equal("Play 2 consecutive days", scene.ui.unlockedMissiomTxt.text);
+
+        // The device's region changes between two launches of the same day: the streak holds.
+        CultureInfo region = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            Launch();
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Launch();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = region;
+        }
+        Assert.Equal(2, MissionValueHolder.instance.Played_Consecutive_Day);
     }
 
     [Fact]

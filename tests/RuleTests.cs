@@ -106,7 +106,7 @@ public class RuleTests : SceneTest
     public void TheDayStreak_StaysOnTheSameDay_AndRestartsAfterAGapOrAClockSetBack(int lastLaunchInDays, int streak)
     {
         PlayerPrefs.SetInt("Played_Consecutive_Day", 3);
-        PlayerPrefs.SetString("LastEnteredDay", System.DateTime.Now.AddDays(lastLaunchInDays).ToString());
+        PlayerPrefs.SetString("LastEnteredDay", System.DateTime.Now.AddDays(lastLaunchInDays).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Launch();
         Assert.Equal(streak, MissionValueHolder.instance.Played_Consecutive_Day);
     }
