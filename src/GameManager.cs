@@ -271,6 +271,10 @@ public class GameManager : MonoBehaviour
 
         survive_time += Time.deltaTime;
 
+        // A hit ends the round in CheckCollisions: nothing more spawns on that frame.
+        if (gameState == GameStates.EndGame)
+            return;
+
         Difficulty tempDifficulty = Difficulty.NORMAL;
 
         // Compares against the ceiling of the elapsed seconds, so the spike fires on every frame

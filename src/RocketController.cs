@@ -47,7 +47,8 @@ public class RocketController : ControllerBase
             Mathf.Abs(GameManager.instance.player.direction.y - direction.y) <= 0.1f)
         {
             incrementSpeed();
-            lifeTime += Time.deltaTime;
+            if (inScreen)
+                lifeTime += Time.deltaTime;
 
         }
         else
