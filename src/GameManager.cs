@@ -328,7 +328,7 @@ public class GameManager : MonoBehaviour
             float x = Mathf.Abs(temp.transform.position.x - player.transform.position.x);
             float y = Mathf.Abs(temp.transform.position.y - player.transform.position.y);
 
-            float xy = Mathf.Sqrt((float)(x * x + y * y));
+            float xy = Mathf.Sqrt(x * x + y * y);
 
             // Rockets inside a 5-unit radius count as on screen, which starts their lifetime
             // countdown and makes them eligible for the end-of-fever clear.
@@ -384,7 +384,7 @@ public class GameManager : MonoBehaviour
                 float x = Mathf.Abs(temp.transform.position.x - player.transform.position.x);
                 float y = Mathf.Abs(temp.transform.position.y - player.transform.position.y);
 
-                float xy = Mathf.Sqrt((float)(x * x + y * y));
+                float xy = Mathf.Sqrt(x * x + y * y);
 
                 if (xy <= (temp.radius + player.radius))
                 {
@@ -436,13 +436,13 @@ public class GameManager : MonoBehaviour
                 float x = Mathf.Abs(outerMissile.transform.position.x - temp.transform.position.x);
                 float y = Mathf.Abs(outerMissile.transform.position.y - temp.transform.position.y);
 
-                float xy = Mathf.Sqrt((float)(x * x + y * y));
+                float xy = Mathf.Sqrt(x * x + y * y);
 
                 if (xy <= (outerMissile.radius + temp.radius))
                 {
                     // A normal collision pays a flat 8; during fever it pays 5 to 7 times the
                     // increased multiplier.
-                    int scoreToIncrease=2 + 6;
+                    int scoreToIncrease = 8;
                     if (isInFeverMode)
                     {
                         feverMultiplier++;
@@ -591,7 +591,7 @@ public class GameManager : MonoBehaviour
     public void incrementScore(int val)
     {
         score += val;
-        UImanager.instance.updateScoreText(score); ;
+        UImanager.instance.updateScoreText(score);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ public class PlayerController : ControllerBase
 
     public void activateDeactivateLongTrail(bool state)
     {
-        longTrail.gameObject.SetActive(state); ;
+        longTrail.gameObject.SetActive(state);
     }
 
 }
