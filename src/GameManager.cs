@@ -86,7 +86,7 @@ public class GameManager : MonoBehaviour
 
         if (difficulty == Difficulty.NORMAL)
         {
-            GameObject tempGameObject = Instantiate(rocketPrefab) as GameObject;
+            GameObject tempGameObject = Instantiate(rocketPrefab);
             tempGameObject.transform.position = new Vector3(player.transform.position.x + x, player.transform.position.y + y, 0f);
 
             RocketController tempController = tempGameObject.GetComponent<RocketController>();
@@ -108,7 +108,7 @@ public class GameManager : MonoBehaviour
                 if (Random.Range(0, 2) == 0)
                     y *= -1;
 
-                GameObject tempGameObject = Instantiate(rocketPrefab) as GameObject;
+                GameObject tempGameObject = Instantiate(rocketPrefab);
                 tempGameObject.transform.position = new Vector3(player.transform.position.x + x, player.transform.position.y + y, 0f);
 
                 RocketController tempController = tempGameObject.GetComponent<RocketController>();
@@ -133,7 +133,7 @@ public class GameManager : MonoBehaviour
                 if (Random.Range(0, 2) == 0)
                     y *= -1;
 
-                GameObject tempGameObject = Instantiate(rocketPrefab) as GameObject;
+                GameObject tempGameObject = Instantiate(rocketPrefab);
                 tempGameObject.transform.position = new Vector3(player.transform.position.x + x, player.transform.position.y + y, 0f);
 
                 RocketController tempController = tempGameObject.GetComponent<RocketController>();

@@ -21,10 +21,10 @@ namespace UnityEngine
         /// Clones a GameObject with its children and components; references inside the clone that
         /// pointed at the original's parts point at the clone's.
         /// </summary>
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            GameObject clone = CloneTree((GameObject)original, null, map);
+            GameObject clone = CloneTree(original as GameObject, null, map);
             foreach (Component c in map.Values.OfType<Component>())
                 for (Type t = c.GetType(); t != typeof(Object); t = t.BaseType)
                     foreach (var f in t.GetFields(Engine.Members | System.Reflection.BindingFlags.DeclaredOnly))
@@ -32,7 +32,7 @@ namespace UnityEngine
                             f.SetValue(c, copy);
             foreach (MonoBehaviour b in map.Values.OfType<MonoBehaviour>())
                 Engine.Call(b, "Awake");
-            return clone;
+            return clone as T;
         }
 
         static GameObject CloneTree(GameObject original, Transform parent, Dictionary<Object, Object> map)
