@@ -359,7 +359,7 @@ public class GameManager : MonoBehaviour
                 {
                     Vector3 pointA = player.longTrail.GetPosition(j);
                     Vector3 pointB = player.longTrail.GetPosition(j + 1);
-                    float distance = NearestPointOnFiniteLine(pointA, pointB, temp.transform.position);
+                    float distance = DistanceToFiniteLine(pointA, pointB, temp.transform.position);
 
                     if (distance <= 0.05f)
                     {
@@ -595,10 +595,10 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, returns the distance from pnt to the nearest point of segment start-end; d
-    /// is clamped so the point stays on the segment.
+    /// Returns the distance from pnt to the nearest point of segment start-end; d is clamped so the
+    /// point stays on the segment.
     /// </summary>
-    public static float NearestPointOnFiniteLine(Vector3 start, Vector3 end, Vector3 pnt)
+    public static float DistanceToFiniteLine(Vector3 start, Vector3 end, Vector3 pnt)
     {
         
         var line = (end - start);

@@ -75,12 +75,12 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
-    public void NearestPointOnFiniteLine_IsTheDistanceToTheSegment_ClampedToItsEnds()
+    public void DistanceToFiniteLine_IsTheDistanceToTheSegment_ClampedToItsEnds()
     {
         Vector3 start = new Vector3(0f, 0f), end = new Vector3(2f, 0f);
-        Assert.Equal(1f, GameManager.NearestPointOnFiniteLine(start, end, new Vector3(1f, 1f)), 4);
-        Assert.Equal(5f, GameManager.NearestPointOnFiniteLine(start, end, new Vector3(5f, 4f)), 4);
-        Assert.Equal(5f, GameManager.NearestPointOnFiniteLine(start, end, new Vector3(-3f, 4f)), 4);
+        Assert.Equal(1f, GameManager.DistanceToFiniteLine(start, end, new Vector3(1f, 1f)), 4);
+        Assert.Equal(5f, GameManager.DistanceToFiniteLine(start, end, new Vector3(5f, 4f)), 4);
+        Assert.Equal(5f, GameManager.DistanceToFiniteLine(start, end, new Vector3(-3f, 4f)), 4);
     }
 
     [Fact]
